@@ -188,8 +188,7 @@ namespace JalvoTor
         {
             get
             {
-                Action _action = statistics.Action;
-                return _action.ToString().Replace("_", " ");
+                return statistics.Action.ToString().Replace("_", " ");
             }
         }
     }
